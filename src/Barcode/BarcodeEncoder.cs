@@ -1,0 +1,13 @@
+using System.Drawing.Imaging;
+
+
+namespace galtaNo.Barcode
+{
+    public enum BarcodeEncoder
+    {
+        /// <summary>
+        /// This enum has only one member, Code128.
+        /// </summary>
+        Code128
+    }
+}
