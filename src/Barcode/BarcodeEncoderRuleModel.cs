@@ -18,14 +18,14 @@ namespace galtaNo.Barcode
 
         public override string ToString()
         {
-            // For example "A->Barcode128->B".
+            // For example "A->Code128->B".
             return $"{FromVariable}->{BarcodeEncoderType}->{ToVariable}";
         }
 
         public string Encode(string source)
         {
-            // Only Barcode128 is handled. Every other encoder type throws NotSupportedException.
-            if(BarcodeEncoderType == BarcodeEncoder.Barcode128)
+            // Only Code128 is handled. Every other encoder type throws NotSupportedException.
+            if(BarcodeEncoderType == BarcodeEncoder.Code128)
             {
                 return BarcodeConverter128.StringToBarcode(source);
             }

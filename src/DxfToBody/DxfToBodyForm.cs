@@ -87,16 +87,7 @@ namespace galtaNo.DxfToBody
         /// </summary>
         internal void AddProgressText(string text, bool prependTimestamp = true)
         {
-            if (prependTimestamp)
-            {
-                text = DateTime.Now.ToString("HH:mm:ss") + " - " + text;
-            }
-            if (!text.EndsWith(Environment.NewLine))
-            {
-                text += Environment.NewLine;
-            }
-            progressTb.AppendText(text);
-            Application.DoEvents();
+            ProgressLog.Append(progressTb, text, prependTimestamp);
         }
 
 

@@ -173,25 +173,9 @@ namespace galtaNo.ExcelMaterials
             }
         }
 
-        /// <summary>
-        /// A newline is added only if the text lacks one, so callers may pass either form. DoEvents
-        /// repaints the log during long work on the UI thread. It also lets other clicks be handled
-        /// before the current handler returns.
-        /// </summary>
         internal void AddProgressText(string text, bool prependTimestamp = true)
         {
-            if (prependTimestamp)
-            {
-                text = DateTime.Now.ToString("HH:mm:ss") + " - " + text;
-            }
-
-            if (!text.EndsWith(Environment.NewLine))
-            {
-                text += Environment.NewLine;
-            }
-
-            progressTb.AppendText(text);
-            Application.DoEvents();
+            ProgressLog.Append(progressTb, text, prependTimestamp);
         }
 
         internal void ResetProgressText()

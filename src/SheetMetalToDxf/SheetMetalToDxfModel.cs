@@ -79,7 +79,7 @@ namespace galtaNo.SheetMetalToDxf
                 // Copy to path
                 if (SheetMetalForm.exportToDxfCb.Checked)
                 {
-                    string[] dxfPaths = Directory.GetFiles(TempExportDir, "*.dxf", SearchOption.AllDirectories);
+                    string[] dxfPaths = Directory.GetFiles(TempExportDir, "*.DXF", SearchOption.AllDirectories);
                     foreach (string dxfPath in dxfPaths)
                     {
                         // Each file keeps its material/thickness subfolder under OutputDir because
