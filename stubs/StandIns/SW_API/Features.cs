@@ -154,8 +154,6 @@ namespace SW_API
     {
         public enum ThickenThicknessType
         {
-            Side1,
-            Side2,
             DoubleSided
         }
 

@@ -15,10 +15,7 @@ namespace SW_API
     {
         Line,
         Arc,
-        Ellipse,
-        Spline,
-        Text,
-        Parabola
+        Spline
     }
 
     public class Sketch

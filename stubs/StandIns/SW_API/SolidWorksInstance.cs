@@ -122,8 +122,7 @@ namespace SW_API
 
     public enum ImportDxfDwgImportMethod
     {
-        UseProfileOnOriginalPlane,
-        UseProfileOnNewPlane
+        UseProfileOnOriginalPlane
     }
 }
 
