@@ -40,8 +40,8 @@ namespace SW_API
                 var contour = new List<SketchSegment> { left[0] };
                 var end = left[0].EndGlobalPoint;
                 left.RemoveAt(0);
-                for (var next = left.Find(s => Same(s.StartGlobalPoint, end) || Same(s.EndGlobalPoint, end)); next != null;
-                    next = left.Find(s => Same(s.StartGlobalPoint, end) || Same(s.EndGlobalPoint, end)))
+                Predicate<SketchSegment> touchesEnd = s => Same(s.StartGlobalPoint, end) || Same(s.EndGlobalPoint, end);
+                for (var next = left.Find(touchesEnd); next != null; next = left.Find(touchesEnd))
                 {
                     end = Same(next.StartGlobalPoint, end) ? next.EndGlobalPoint : next.StartGlobalPoint;
                     contour.Add(next);
@@ -151,6 +151,9 @@ namespace SW_API
             File.WriteAllText(path, text.Append("0\nENDSEC\n0\nEOF\n").ToString());
         }
 
+        /// <summary>A point of the file, in millimetres, in metres.</summary>
+        private static Vector3 Point(double xMm, double yMm) => new Vector3(xMm / 1000, yMm / 1000, 0);
+
         internal static List<SketchSegment> Read(string path)
         {
             var lines = File.ReadAllLines(path).Select(l => l.Trim()).ToArray();
@@ -162,18 +165,18 @@ namespace SW_API
                 var codes = new Dictionary<string, double>();
                 for (int j = i + 2; j + 1 < lines.Length && lines[j] != "0"; j += 2)
                     if (double.TryParse(lines[j + 1], NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
-                        codes[lines[j]] = value / 1000;
+                        codes[lines[j]] = value;
                 if (lines[i + 1] == "LINE")
                 {
-                    segments.Add(new SketchLine { StartGlobalPoint = new Vector3(codes["10"], codes["20"], 0), EndGlobalPoint = new Vector3(codes["11"], codes["21"], 0) });
+                    segments.Add(new SketchLine { StartGlobalPoint = Point(codes["10"], codes["20"]), EndGlobalPoint = Point(codes["11"], codes["21"]) });
                     continue;
                 }
-                double r = codes["40"], a0 = codes["50"] * 1000 * Math.PI / 180, a1 = codes["51"] * 1000 * Math.PI / 180;
+                double x = codes["10"], y = codes["20"], r = codes["40"], a0 = codes["50"] * Math.PI / 180, a1 = codes["51"] * Math.PI / 180;
                 segments.Add(new SketchArc
                 {
-                    CenterGlobalPoint = new Vector3(codes["10"], codes["20"], 0),
-                    StartGlobalPoint = new Vector3(codes["10"] + r * Math.Cos(a0), codes["20"] + r * Math.Sin(a0), 0),
-                    EndGlobalPoint = new Vector3(codes["10"] + r * Math.Cos(a1), codes["20"] + r * Math.Sin(a1), 0)
+                    CenterGlobalPoint = Point(x, y),
+                    StartGlobalPoint = Point(x + r * Math.Cos(a0), y + r * Math.Sin(a0)),
+                    EndGlobalPoint = Point(x + r * Math.Cos(a1), y + r * Math.Sin(a1))
                 });
             }
             return segments;
