@@ -68,18 +68,22 @@ namespace galtaNo.ExcelMaterials
 
         private void browseFileButton_Click(object sender, EventArgs e)
         {
-            // get folder by active model
+            // get folder by active model; a document never saved has none, and the dialog opens
+            // at its default
             ModelDocument doc = UserAddin.SWInstance.GetActiveDocument();
             string path = doc.PathName;
             
-            OpenFileDialog d = new OpenFileDialog();
-            d.InitialDirectory = System.IO.Path.GetDirectoryName(path);
-            d.Filter = "Excel Files|*.xls;*.xlsx;*.xlsm";
-            DialogResult r = d.ShowDialog();
-            if (r == DialogResult.OK)
+            using (OpenFileDialog d = new OpenFileDialog())
             {
-                string result = d.FileName;
-                inputXlsTb.Text = result;
+                if (!string.IsNullOrEmpty(path))
+                    d.InitialDirectory = System.IO.Path.GetDirectoryName(path);
+                d.Filter = "Excel Files|*.xls;*.xlsx;*.xlsm";
+                DialogResult r = d.ShowDialog();
+                if (r == DialogResult.OK)
+                {
+                    string result = d.FileName;
+                    inputXlsTb.Text = result;
+                }
             }
         }
 
@@ -93,8 +97,8 @@ namespace galtaNo.ExcelMaterials
         }
 
         /// <summary>
-        /// Asks for a folder, then writes the spreadsheet there. If the dialog is cancelled, the
-        /// write still runs with whatever path the text box already holds.
+        /// Asks for a folder, then writes the spreadsheet there. If the dialog is cancelled, nothing
+        /// is written.
         /// </summary>
         private void writeMatsToExcelBtn_Click(object sender, EventArgs e)
         {
@@ -106,16 +110,22 @@ namespace galtaNo.ExcelMaterials
                 ModelDocument doc = UserAddin.SWInstance.GetActiveDocument();
                 string path = doc.PathName;
 
-                FolderBrowserDialog d = new FolderBrowserDialog();
-                d.SelectedPath = System.IO.Path.GetDirectoryName(path);
-                DialogResult r = d.ShowDialog();
-                if (r == DialogResult.OK)
+                using (FolderBrowserDialog d = new FolderBrowserDialog())
                 {
-                    string result = d.SelectedPath;
-                    // The spreadsheet is named after the document, always with ".xls". For
-                    // example, Bracket.SLDPRT written to D:\Out gives D:\Out\Bracket.xls.
-                    inputXlsTb.Text = System.IO.Path.Combine(result,
-                        System.IO.Path.GetFileNameWithoutExtension(path) + ".xls");
+                    d.SelectedPath = System.IO.Path.GetDirectoryName(path);
+                    DialogResult r = d.ShowDialog();
+                    if (r == DialogResult.OK)
+                    {
+                        string result = d.SelectedPath;
+                        // The spreadsheet is named after the document, always with ".xls". For
+                        // example, Bracket.SLDPRT written to D:\Out gives D:\Out\Bracket.xls.
+                        inputXlsTb.Text = System.IO.Path.Combine(result,
+                            System.IO.Path.GetFileNameWithoutExtension(path) + ".xls");
+                    }
+                    else
+                    {
+                        return;
+                    }
                 }
                 
                 AddProgressText("Retrieving materials data...", true);

@@ -133,7 +133,7 @@ namespace galtaNo.GarmelioTools
             {
                 // Create an instance of the XmlSerializer class;
                 // specify the type of object to be serialized.
-                XmlSerializer serializer = new XmlSerializer(typeof(GarmelioSketch), overrides);
+                XmlSerializer serializer = overrides == null ? new XmlSerializer(typeof(GarmelioSketch)) : new XmlSerializer(typeof(GarmelioSketch), overrides);
 
                 // FileMode.Create overwrites an existing file.
                 using (FileStream fs = new FileStream(path, FileMode.Create))
@@ -152,11 +152,11 @@ namespace galtaNo.GarmelioTools
         {
             try
             {
-                using (FileStream fs = new FileStream(path, FileMode.Open))
+                using (FileStream fs = new FileStream(path, FileMode.Open, FileAccess.Read))
                 {
                     // Create an instance of the XmlSerializer class;
                     // specify the type of object to be deserialized.
-                    XmlSerializer serializer = new XmlSerializer(typeof(GarmelioSketch), overrides);
+                    XmlSerializer serializer = overrides == null ? new XmlSerializer(typeof(GarmelioSketch)) : new XmlSerializer(typeof(GarmelioSketch), overrides);
 
                     // Use the Deserialize method to restore the object's state.
                     object obj = serializer.Deserialize(fs);

@@ -230,10 +230,12 @@ namespace galtaNo.SheetMetalToDxf
                 var swTempExportDxfPath = Path.Combine(TempExportDir, "tempDxf.DXF");
                 var exportRes = swPart.ExportSheetMetalToDxf(swTempExportDxfPath, configName, false, options, ref multibody);
                 // If the DXF export fails, the whole part is skipped, so no STEP is produced for
-                // it either.
+                // it either; it is still closed when closeAfter is true.
                 if (!exportRes)
                 {
                     SheetMetalForm.AddProgressText($"Failed to export flat pattern dxf for configuration {configName} ({swModel.FileName})", true);
+                    if (closeAfter)
+                        swModel.Close();
                     return;
                 }
             }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using galtaNo.ExcelMaterials;
 using NPOI.HSSF.UserModel;
 using SW_API;
@@ -76,6 +77,43 @@ namespace galtaNo.Tests
             var part = (PartDocument)test.Host.Documents.Single(d => d.IsPart);
             Assert.Equal(new[] { "Brass", "SOLIDWORKS Materials" }, part.GetMaterialProperty("Default"));
             Assert.Contains("Material updated for part Bracket", form.progressTb.Text);
+        }
+
+        private static void Click(ExcelMaterialForm form, string button, DialogResult answer, params string[] dialogs)
+        {
+            using (var answered = new Dialogs(answer))
+            {
+                ((Button)form.Controls[button]).PerformClick();
+                Assert.Equal(dialogs, answered.Texts);
+            }
+        }
+
+        [Fact]
+        public void CancellingTheFolderOfWriteToExcelKeepsTheEditedWorkbook()
+        {
+            var test = new TestHost("Bracket.SLDPRT");
+            var form = new ExcelMaterialForm(test.Addin);
+            form.Show();
+            Click(form, "writeMatsToExcelBtn", DialogResult.OK, "Browse For Folder");
+            var xls = test.PathOf("Bracket.xls");
+            SetCell(xls, "Default", 5, 4, "Brass");
+
+            Click(form, "writeMatsToExcelBtn", DialogResult.Cancel, "Browse For Folder");
+
+            using (var stream = File.OpenRead(xls))
+                Assert.Equal("Brass", new HSSFWorkbook(stream).GetSheet("Default").GetRow(5).GetCell(4).StringCellValue);
+            Assert.Equal("", form.progressTb.Text);
+        }
+
+        [Fact]
+        public void BrowseForAWorkbookOfANeverSavedPartOpensTheDialog()
+        {
+            var test = new TestHost();
+            test.Host.NewPart();
+            var form = new ExcelMaterialForm(test.Addin);
+            form.Show();
+
+            Click(form, "browseFileButton", DialogResult.Cancel, "Open");
         }
 
         [Fact]

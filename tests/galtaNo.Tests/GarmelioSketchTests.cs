@@ -33,7 +33,10 @@ namespace galtaNo.Tests
             var path = test.PathOf("sketch.xml");
             GarmelioSketch.FromSwSketch(SampleSketch(test)).Serialize(path);
 
-            var read = GarmelioSketch.Deserialize(path);
+            GarmelioSketch read;
+            // Another reader holds the file open and shares it for reading only.
+            using (File.OpenRead(path))
+                read = GarmelioSketch.Deserialize(path);
 
             Assert.Equal(new[] { typeof(GarmelioSketchLine), typeof(GarmelioSketchLine), typeof(GarmelioSketchArc), typeof(GarmelioSketchLine), typeof(GarmelioSketchLine) },
                 read.SketchSegments.Select(s => s.GetType()));

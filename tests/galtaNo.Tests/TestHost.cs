@@ -33,7 +33,7 @@ namespace galtaNo.Tests
         public void RunCommand(MainItems id) => Host.CommandItems.Single(c => c.Id == (int)id).Callback();
     }
 
-    /// <summary>Answers the message boxes that the code under test shows, and keeps their texts.</summary>
+    /// <summary>Answers the message boxes and other modal dialogs that the code under test shows, and keeps their texts.</summary>
     internal sealed class Dialogs : IDisposable
     {
         private static readonly FieldInfo TextField = typeof(MessageBox).GetNestedType("MessageBoxForm", BindingFlags.NonPublic)
@@ -56,13 +56,13 @@ namespace galtaNo.Tests
         {
             while (!stop)
             {
-                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.GetType() == TextField.DeclaringType).ToList())
+                foreach (var form in Application.OpenForms.Cast<Form>().Where(f => f.GetType() == TextField.DeclaringType || f.Modal).ToList())
                 {
                     if (answered.Contains(form) || !form.IsHandleCreated)
                         continue;
                     answered.Add(form);
                     lock (Texts)
-                        Texts.Add((string)TextField.GetValue(form));
+                        Texts.Add(form.GetType() == TextField.DeclaringType ? (string)TextField.GetValue(form) : form.Text);
                     form.BeginInvoke((Action)(() => form.DialogResult = answer));
                 }
                 Thread.Sleep(20);
