@@ -15,7 +15,7 @@ namespace galtaNo.Barcode
         public static string StringToBarcode(string value)
         {
             int i, j, checkSumValue, charValue;
-            bool isCodeC = true;
+            bool isCodeB = true;
             bool isValidInput = true;
             string output = string.Empty;
 
@@ -45,9 +45,7 @@ namespace galtaNo.Barcode
                     // character.
                     for (i = 0; i < value.Length; )
                     {
-                        // Despite its name, isCodeC is true while single characters are being
-                        // encoded and false while digit pairs are being encoded.
-                        if (isCodeC)
+                        if (isCodeB)
                         {
                             // Check for minimum length of 4 digit running number
                             string numberChars = GetNextNumberSubstring(value, i);
@@ -66,7 +64,7 @@ namespace galtaNo.Barcode
                                     // ASCII 199 = switch to Code C
                                     output += ((char)199).ToString();
                                 }
-                                isCodeC = false;
+                                isCodeB = false;
                             }
                             else if (i == 0)
                             {
@@ -76,7 +74,7 @@ namespace galtaNo.Barcode
                         }
 
                         // Encode digit pairs
-                        if (!isCodeC)
+                        if (!isCodeB)
                         {
                             // Check for two digits at the current position
                             j = 2;
@@ -105,11 +103,11 @@ namespace galtaNo.Barcode
                                 output += ((char)200).ToString();
                                 // After the switch code, the same iteration falls through to the
                                 // single-character step, so i still advances.
-                                isCodeC = true;
+                                isCodeB = true;
                             }
                         }
                         // Encode single character
-                        if (isCodeC)
+                        if (isCodeB)
                         {
                             output += value.Substring(i, 1);
                             i++;

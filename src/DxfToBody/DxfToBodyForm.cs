@@ -10,7 +10,7 @@ namespace galtaNo.DxfToBody
     /// </summary>
     public class DxfToBodyForm : Form
     {
-        private DxfToBodyModel EdxfModel;
+        private DxfToBodyModel DxfToBodyModel;
 
         #region UI
         private System.ComponentModel.IContainer components;
@@ -41,18 +41,18 @@ namespace galtaNo.DxfToBody
             CenterToScreen();
 
             // Created last, after the controls exist and the default plane is set.
-            EdxfModel = new DxfToBodyModel(userAddin, this);
+            DxfToBodyModel = new DxfToBodyModel(userAddin, this);
         }
 
 
         /// <summary>
         /// Clears the log so each run shows only its own messages.
         /// </summary>
-        private void RunExportBtn_Click(object sender, EventArgs e)
+        private void runExtrudeBtn_Click(object sender, EventArgs e)
         {
             progressTb.Clear();
             AddProgressText("Starting DXF to body...", true);
-            EdxfModel.RunExtrudeDxf();
+            DxfToBodyModel.RunExtrudeDxf();
         }
 
         private void browseFileBtn_Click(object sender, EventArgs e)
@@ -148,7 +148,7 @@ namespace galtaNo.DxfToBody
             this.runExtrudeBtn.TabIndex = 2;
             this.runExtrudeBtn.Text = "Extrude DXFs";
             this.runExtrudeBtn.UseVisualStyleBackColor = true;
-            this.runExtrudeBtn.Click += new System.EventHandler(this.RunExportBtn_Click);
+            this.runExtrudeBtn.Click += new System.EventHandler(this.runExtrudeBtn_Click);
             // 
             // label3
             // 
