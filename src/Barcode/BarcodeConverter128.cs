@@ -92,7 +92,7 @@ namespace galtaNo.Barcode
                                 // A pair value of 0 would give a space, so it is written as 194
                                 // instead. The checksum loop maps 194 back to 32.
                                 if (chrValue == ' ') chrValue = (char)194;
-                                output += char.Parse(chrValue.ToString()).ToString();
+                                output += chrValue.ToString();
                                 // Setup next position
                                 i += 2;
                             }
@@ -197,7 +197,7 @@ namespace galtaNo.Barcode
             {
                 for (; MinCharPos >= 0; MinCharPos--)
                 {
-                    int number = (int)char.Parse(InputValue.Substring(CharPos + MinCharPos, 1));
+                    int number = char.Parse(InputValue.Substring(CharPos + MinCharPos, 1));
                     if (number < 48 || number > 57)
                     {
                         break;

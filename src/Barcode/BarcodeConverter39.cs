@@ -69,7 +69,7 @@ namespace galtaNo.Barcode
 
                         // Valid characters are copied unchanged. Only the start, stop and check
                         // characters are added.
-                        output = output + char.Parse(chrValue.ToString()).ToString();
+                        output = output + chrValue.ToString();
 
                         if (chrValue >= 48 && chrValue <= 57) // Numbers from 0 - 9
                         {
@@ -119,8 +119,7 @@ namespace galtaNo.Barcode
                         checkSumValue = checkSumValue % 43;
                         if (checkSumValue >= 0 && checkSumValue <= 9)
                         {
-                            string checkStr = ((char)(checkSumValue + 48)).ToString();
-                            output = output + checkStr;
+                            output = output + ((char)(checkSumValue + 48)).ToString();
                         }
                         else if (checkSumValue >= 10 && checkSumValue <= 35)
                         {

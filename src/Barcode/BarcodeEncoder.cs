@@ -1,6 +1,3 @@
-using System.Drawing.Imaging;
-
-
 namespace galtaNo.Barcode
 {
     public enum BarcodeEncoder

@@ -41,7 +41,7 @@ namespace galtaNo.DxfToBody
                 // checks that the path is valid before the folder or file branch.
                 attr = File.GetAttributes(targetDxfPath);
             }
-            catch(Exception ex)
+            catch(Exception)
             {
                 this.DxfToBodyForm.AddProgressText("ERROR: Invalid DXF path!", true);
                 return;
@@ -86,7 +86,7 @@ namespace galtaNo.DxfToBody
             {
                 // The form value is divided by 1000 before it is passed to the extrusion, e.g. 5
                 // becomes 0.005.
-                double extrudeThickness = (double)((double)DxfToBodyForm.thicknessNumTb.Value / 1000.0);
+                double extrudeThickness = (double)DxfToBodyForm.thicknessNumTb.Value / 1000.0;
                 // If no plane is selected, SelectedItem is null and this throws. The catch below
                 // then logs it as a failed conversion.
                 string sketchPlaneName = DxfToBodyForm.sketchPlaneTb.SelectedItem.ToString();

@@ -35,7 +35,6 @@ namespace galtaNo.ExcelMaterials
     {
       this.ActiveDocMaterials = new Dictionary<string, List<MaterialData>>();
       var Model = this.UserAddin.SWInstance.GetActiveDocument();
-      var UserProgBar = this.UserAddin.GetUserProgressBar();
 
       // The configuration order and set come from the form's checked list at the time of the call,
       // so retrieve, write and update must all see the same selection.
@@ -192,7 +191,7 @@ namespace galtaNo.ExcelMaterials
         if (!this.CheckEqualMaterial(partMatData, partMatProps))
         {
           // The material is cleared before the new one is set.
-          var isCleared = partDoc.SetMaterialProperty(configName, "", "");
+          partDoc.SetMaterialProperty(configName, "", "");
           var isMatSet = partDoc.SetMaterialProperty(configName, partMatData.MaterialDatabase, partMatData.MaterialName);
           if (isMatSet)
             this.ExcelToolsForm.AddProgressText($"Material updated for part {partDoc.PartName}", true);

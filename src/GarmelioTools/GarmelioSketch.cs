@@ -82,15 +82,14 @@ namespace galtaNo.GarmelioTools
                         string startPointRef = AddPoint(swArc.StartGlobalPoint);
                         string endPointRef = AddPoint(swArc.EndGlobalPoint);
                         string centerPointRef = AddPoint(swArc.CenterGlobalPoint);
-                        // Always false here; arc direction is not taken from the sketch.
-                        bool invert = false;
                         GarmelioSketchArc garmelioArc = new GarmelioSketchArc
                         {
                             Name = string.Format("Arc-{0}", SketchSegments.Count),
                             StartPointRef = startPointRef,
                             EndPointRef = endPointRef,
                             CenterPointRef = centerPointRef,
-                            invert = invert
+                            // Always false here; arc direction is not taken from the sketch.
+                            invert = false
                         };
                         SketchSegments.Add(garmelioArc);
                         return garmelioArc.Name;
@@ -159,8 +158,7 @@ namespace galtaNo.GarmelioTools
                     XmlSerializer serializer = overrides == null ? new XmlSerializer(typeof(GarmelioSketch)) : new XmlSerializer(typeof(GarmelioSketch), overrides);
 
                     // Use the Deserialize method to restore the object's state.
-                    object obj = serializer.Deserialize(fs);
-                    return (GarmelioSketch)obj;
+                    return (GarmelioSketch)serializer.Deserialize(fs);
                 }
             }
             catch (Exception e)

@@ -65,10 +65,9 @@ namespace galtaNo.SurfaceToBody
       }
     }
 
-    private void SurfaceToBody(Face selectedFace)
+    private void SurfaceToBody(Face face)
     {
       List<RefPlane> RefPlanes = new List<RefPlane>();
-      var face = selectedFace;
       var edges = face.GetEdges();
       foreach (var edge in edges)
       {
@@ -150,7 +149,7 @@ namespace galtaNo.SurfaceToBody
         SavePaths = new string[smallerBodies.Length],
         ConsumeCut = true
       };
-      var postSplitFeature = this.ActiveSwDoc.FeatureManager.PostSplitBody(postSplitBodyOptions);
+      this.ActiveSwDoc.FeatureManager.PostSplitBody(postSplitBodyOptions);
 
 
     }
